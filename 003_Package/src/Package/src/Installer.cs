@@ -22,6 +22,8 @@ namespace Setup
 
         public void InstallAppExec()
         {
+            // 更新後にインストール済みのアプリを再起動
+            System.Diagnostics.Process.Start(inst.GetInstallAppPath("nextcloud.exe"));
         }
 
         public void WinRefresh()
