@@ -82,6 +82,17 @@ namespace Tests
         }
 
         [Fact]
+        public void InstallAppExec_StartsTheInstalledApp()
+        {
+            Directory.CreateDirectory(installed);
+            File.Copy(Path.Combine(Desktop.Bin, "nextcloud.exe"), Path.Combine(installed, "nextcloud.exe"));
+            Environment.CurrentDirectory = work;
+
+            new Installer().InstallAppExec();
+            started.Add(Desktop.WaitProcess("britevan/279Cloud/nextcloud.exe"));
+        }
+
+        [Fact]
         public void Uninstall_RemovesZipFilesAndRegistryKey()
         {
             using (var zip = Module())
