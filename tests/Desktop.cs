@@ -57,7 +57,7 @@ namespace Tests
 
         public static void Press(string window, params string[] keys)
         {
-            Xdotool(new[] { "windowfocus", "--sync", window, "key", "--delay", "200" }.Concat(keys).ToArray());
+            Xdotool(new[] { "key", "--window", window, "--delay", "200" }.Concat(keys).ToArray());
         }
 
         /// <summary>コマンドラインにその文字列を含むプロセスが現れるまで待つ</summary>
