@@ -74,11 +74,29 @@ namespace Tests
 
             var watch = Stopwatch.StartNew();
             Start("Setup.exe", "/Update");
-            Desktop.WaitWindow("OK");
+            string refused = Desktop.WaitWindow("OK");
 
             // 0.5 秒おきに 10 回待ってから断る
             Assert.True(watch.Elapsed >= TimeSpan.FromSeconds(5));
             Assert.Equal(new[] { "nextcloud.exe" }, InstalledFiles());
+
+            // 失敗は終了コードで呼び出し元（管理者権限で再起動した元のインスタンス）に返す
+            Desktop.Press(refused, "Return");
+            Assert.True(started.Last().WaitForExit(30000));
+            Assert.Equal(1, started.Last().ExitCode);
+        }
+
+        [Fact]
+        public void UpdateInstall_WithoutAdminWhenElevatedRunFails_NeitherStartsAppNorSaysDone()
+        {
+            Directory.CreateDirectory(installed);
+            File.Copy(Path.Combine(Desktop.Bin, "nextcloud.exe"), Path.Combine(installed, "nextcloud.exe"));
+            File.Copy(Path.Combine(Desktop.Bin, "Setup.exe"), Path.Combine(work, "Setup.exe"));
+
+            // 管理者でない利用者で起動する（Mono では管理者権限での再起動が mono /Update となり失敗する）
+            Start("/usr/bin/setpriv", "--reuid=65534 --regid=65534 --clear-groups mono Setup.exe /u");
+            Assert.True(started.Last().WaitForExit(30000));
+            Assert.Equal(0, started.Last().ExitCode);
         }
 
         [Fact]

@@ -78,11 +78,18 @@ namespace Setup
 					{
 						// 終了を待つ
 						process.WaitForExit();
+
+						// 管理者権限での処理に失敗した場合
+						if (process.ExitCode != 0)
+						{
+							return;
+						}
 					}
 				}
 				catch (Exception ex)
 				{
 					// ユーザーが「いいえ」を選択した場合（ERROR_CANCELLED = 1223）
+					return;
 				}
 
 				// 元のインスタンスを終了
@@ -126,6 +133,7 @@ namespace Setup
 					catch (VersionException versionEx)
 					{
 						MessageBox.Show("既に新しいバージョンがインストールされています。", Const.APP_DISP_NAME + "セットアップ", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+						Environment.ExitCode = 1;
 						break;
 					}
 					catch (ProcessException processEx)
@@ -138,21 +146,25 @@ namespace Setup
 							continue;
 						}
 						MessageBox.Show("アプリケーションが起動しています。\r\nアプリケーションを閉じた後に再度処理を実行してください。", Const.APP_DISP_NAME + "セットアップ", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+						Environment.ExitCode = 1;
 						break;
 					}
 					catch (InstallException installEx)
 					{
 						MessageBox.Show("インストールに失敗しました。\r\n【ファイルエラー】", Const.APP_DISP_NAME + "セットアップ", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+						Environment.ExitCode = 1;
 						break;
 					}
 					catch (ServiceException serviceEx)
 					{
 						MessageBox.Show("インストールに失敗しました。\r\n【サービスエラー】", Const.APP_DISP_NAME + "セットアップ", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+						Environment.ExitCode = 1;
 						break;
 					}
 					catch (Exception ex)
 					{
 						MessageBox.Show("予期せぬエラーが発生しました。\r\n" + ex.ToString(), Const.APP_DISP_NAME + "セットアップ", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+						Environment.ExitCode = 1;
 						break;
 					}
 					finally
@@ -207,7 +219,7 @@ namespace Setup
 				System.Threading.Thread.Sleep(3000);
 				InstallInfo.WinRefresh();
 			}
-			Environment.Exit(0);
+			Environment.Exit(Environment.ExitCode);
 		}
 
 		static bool IsRunAsAdministrator()
