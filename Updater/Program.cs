@@ -16,7 +16,7 @@ namespace Updater
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
-            UpdateController cs = new UpdateController();
+            UpdateController controller = new UpdateController();
 
             //0.しばらくお待ちください
             try
@@ -38,7 +38,7 @@ namespace Updater
             Progress frm = new Progress();
             frm.Show();
             //アップデートのチェック
-            bool updateFlag = cs.UpdateCheck();
+            bool updateFlag = controller.UpdateCheck();
             frm.Close();
 
             //アップデートがある
@@ -53,7 +53,7 @@ namespace Updater
                 {
 
                     //2.インストール実行
-                    if (!cs.UpdateExec())
+                    if (!controller.UpdateExec())
                     {
                         MessageBox.Show("更新に失敗しました。\r\n更新ファイルが破損している可能性があります。\r\nアプリケーションを再起動後に、再度実施してください。", Const.APP_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 
