@@ -16,11 +16,11 @@ namespace ProfileFormat
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
-            string deviceName = "つなぐクラウド";
-            string localAppDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), deviceName);
-            string appDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), deviceName);
+            string appName = "つなぐクラウド";
+            string localAppDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), appName);
+            string appDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), appName);
 
-            if (DialogResult.OK != MessageBox.Show(string.Format("{0}の設定を初期化します。よろしですか？", deviceName),
+            if (DialogResult.OK != MessageBox.Show(string.Format("{0}の設定を初期化します。よろしですか？", appName),
                                                     "つなぐクラウド設定初期化ツール",
                                                     MessageBoxButtons.OKCancel,
                                                     MessageBoxIcon.Asterisk,
@@ -32,7 +32,7 @@ namespace ProfileFormat
                 Process[] processes = Process.GetProcessesByName("nextcloud");
 
                 if (processes.Length > 0) {
-                    MessageBox.Show(string.Format("{0}が起動しています。\r\n{0}を終了した後に再度実行してください。", deviceName), "つなぐクラウド設定初期化ツール", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    MessageBox.Show(string.Format("{0}が起動しています。\r\n{0}を終了した後に再度実行してください。", appName), "つなぐクラウド設定初期化ツール", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
 
