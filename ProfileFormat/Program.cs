@@ -44,7 +44,7 @@ namespace ProfileFormat
                 }
             }
 
-            MessageBox.Show(string.Format("初期化が完了しました。"), "つなぐクラウド初期化ツール", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+            MessageBox.Show("初期化が完了しました。", "つなぐクラウド初期化ツール", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
         }
     }
 }
